@@ -1,0 +1,39 @@
+using Microsoft.Win32;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace MacAddressValidator.Logic
+{
+    public class BLREGISTRY
+    {
+        private const string UriScheme = "milerasanchay";
+        private const string FriendlyName = "milerasanchay";
+
+        public void RegisterUriScheme()
+        {
+            string applicationLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
+
+            RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Classes", true).CreateSubKey(UriScheme);
+            key.SetValue("URL Protocol", UriScheme);
+            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("{0} %1", applicationLocation));
+        }
+        public void RegisterUriScheme(string path)
+        {
+            string applicationLocation = path;
+
+            RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Classes", true).CreateSubKey(UriScheme);
+            key.SetValue("URL Protocol", UriScheme);
+            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("{0} %1", applicationLocation));
+        }
+        public void CheckScheme()
+        {
+            string str1 = @"HKEY_CLASSES_ROOT\aargeessanchay";
+            string str2 = @"URL:milerasanchay";
+            if (Registry.GetValue(str1, str2, null) == null)
+            {
+                RegisterUriScheme();
+            }
+            else { MessageBox.Show("Alredy Exists"); }
+        }
+    }
+}

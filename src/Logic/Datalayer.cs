@@ -1,0 +1,124 @@
+using System.Data.SqlClient;
+using System.Threading.Tasks;
+using System;
+
+namespace MacAddressValidator.Logic
+{
+    public class Datalayer
+    {
+           SqlConnection conObjERP = new SqlConnection("server=db.example;DATABASE=admin_PurchaseManager;User Id=<db-user>;Password=<db-password>;Connect Timeout=20000; pooling='true'; Max Pool Size=2000;Persist Security Info=False");
+
+        public void IntializeConnection()
+        {
+            if (conObjERP.State == System.Data.ConnectionState.Open)
+                conObjERP.Close();
+
+            conObjERP.Open();
+        }
+
+        /// <summary>
+        /// For Execute Non Query - INSERT/UPDATE/DELETE
+        /// </summary>
+        public void ExecuteCMD(SqlCommand cmd)
+        {
+            conObjERP.Close();
+            conObjERP.Open();
+            SqlTransaction tran = conObjERP.BeginTransaction();
+
+            cmd.Connection = conObjERP;
+            cmd.Transaction = tran;
+            cmd.ExecuteNonQuery();
+            tran.Commit();
+        }
+
+        public Task<string> ExecuteAyncCMD(SqlCommand cmd)
+        {
+            return Task.Run(() =>
+            {
+
+                IntializeConnection();
+                SqlTransaction tran = conObjERP.BeginTransaction();
+
+                cmd.Connection = conObjERP;
+                cmd.Transaction = tran;
+                cmd.ExecuteNonQuery();
+                tran.Commit();
+                return string.Empty;
+            });
+        }
+
+        /// <summary>
+        /// For Select "*"
+        /// </summary>
+        public System.Data.DataTable GetDataTable(SqlCommand cmd)
+        {
+
+        IntializeConnection();
+            cmd.Connection = conObjERP;
+            SqlDataAdapter da = new SqlDataAdapter(cmd);
+            System.Data.DataTable dtResult = new System.Data.DataTable();
+            da.Fill(dtResult);
+            if (dtResult != null)
+            {
+                return dtResult;
+            }
+            else
+            {
+                return null;
+            }
+        }
+        public System.Data.DataSet ReturnDataSet(SqlCommand cmd)
+        {
+            IntializeConnection();
+            cmd.Connection = conObjERP;
+
+            SqlDataAdapter da = new SqlDataAdapter(cmd);
+            System.Data.DataSet dtResult = new System.Data.DataSet();
+            da.Fill(dtResult);
+            if (dtResult != null)
+            {
+                return dtResult;
+            }
+            else
+            {
+                return null;
+            }
+        }
+        /// <summary>
+        /// Returns Datareader Object 
+        /// </summary>
+        public SqlDataReader GetReader(SqlCommand cmd)
+        {
+            IntializeConnection();
+
+            cmd.Connection = conObjERP;
+            return cmd.ExecuteReader();
+        }
+
+        /// <summary>
+        /// Returns Single Data
+        /// </summary>
+        public string GetScalar(SqlCommand cmd)
+        {
+            IntializeConnection();
+
+            cmd.Connection = conObjERP;
+
+            return (string)cmd.ExecuteScalar();
+        }
+
+    public Task<System.Data.DataSet> GetAsyncDataSet(string gstrQrystr)
+        {
+            return Task.Run(() =>
+            {
+
+                IntializeConnection();
+                SqlDataAdapter da = new SqlDataAdapter(gstrQrystr, conObjERP);
+                System.Data.DataSet ds = new System.Data.DataSet();
+                da.Fill(ds);
+                return ds;
+            });
+
+        }
+    }
+}

@@ -97,7 +97,6 @@ namespace MacAddressValidator
             // 
             this.label1.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
             this.label1.ForeColor = Color.DarkMagenta;
-            this.label1.LiveSetting = System.Windows.Forms.Automation.AutomationLiveSetting.Polite;
             this.label1.Location = new Point(28, 210);
             this.label1.Name = "label1";
             this.label1.Size = new Size(433, 126);

@@ -13,7 +13,7 @@ namespace MacAddressValidator.Logic
         {
             string applicationLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
 
-            RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Classes", true).CreateSubKey(UriScheme);
+            RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Classes").CreateSubKey(UriScheme);
             key.SetValue("URL Protocol", UriScheme);
             key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("{0} %1", applicationLocation));
         }
@@ -21,7 +21,7 @@ namespace MacAddressValidator.Logic
         {
             string applicationLocation = path;
 
-            RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).OpenSubKey("Classes", true).CreateSubKey(UriScheme);
+            RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Classes").CreateSubKey(UriScheme);
             key.SetValue("URL Protocol", UriScheme);
             key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("{0} %1", applicationLocation));
         }

@@ -8,6 +8,15 @@ using Xunit;
 
 public class MainWindowTests
 {
+    public const string Cipher42 = "Y+hXJ0Mp1/J6rcSOOOqPTw==";
+
+    public static string ThisMac()
+    {
+        return NetworkInterface.GetAllNetworkInterfaces()
+            .Where(nic => nic.NetworkInterfaceType != NetworkInterfaceType.Loopback && nic.OperationalStatus == OperationalStatus.Up)
+            .Select(nic => nic.GetPhysicalAddress().ToString()).First();
+    }
+
     static object Command()
     {
         return Registry.CurrentUser.OpenSubKey(@"Software\Classes\milerasanchay\shell\open\command").GetValue("");
@@ -20,10 +29,7 @@ public class MainWindowTests
         {
             form.Show();
             Application.DoEvents();
-            string[] macs = NetworkInterface.GetAllNetworkInterfaces()
-                .Where(nic => nic.NetworkInterfaceType != NetworkInterfaceType.Loopback && nic.OperationalStatus == OperationalStatus.Up)
-                .Select(nic => nic.GetPhysicalAddress().ToString()).ToArray();
-            Assert.Contains(form.Controls["txtMac"].Text, macs);
+            Assert.Equal(ThisMac(), form.Controls["txtMac"].Text);
         }
         Assert.Equal(typeof(Form1).Assembly.Location + " %1", Command());
         Assert.Equal("milerasanchay", Registry.CurrentUser.OpenSubKey(@"Software\Classes\milerasanchay").GetValue("URL Protocol"));
@@ -40,7 +46,7 @@ public class MainWindowTests
     public void DecryptReadsOpensslCipherText()
     {
         // printf 42 | openssl enc -aes-256-cbc -pbkdf2 -iter 1000 -md sha1 -S 4d414356616c6964 -pass pass:milerasanchay-auth | base64
-        Assert.Equal("42", new BLEncrypt().Decrypt("Y+hXJ0Mp1/J6rcSOOOqPTw=="));
+        Assert.Equal("42", new BLEncrypt().Decrypt(Cipher42));
         Assert.Null(new BLEncrypt().Decrypt("not a cipher"));
         Assert.Null(new BLEncrypt().Decrypt("AAAAAAAAAAAAAAAAAAAAAA=="));
     }

@@ -6,7 +6,7 @@ namespace MacAddressValidator.Logic
 {
     public class Datalayer
     {
-           SqlConnection conObjERP = new SqlConnection("server=db.example;DATABASE=admin_PurchaseManager;User Id=<db-user>;Password=<db-password>;Connect Timeout=20000; pooling='true'; Max Pool Size=2000;Persist Security Info=False");
+           SqlConnection conObjERP = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ERP"].ConnectionString);
 
         public void IntializeConnection()
         {

@@ -47,23 +47,23 @@ def result(cursor):
         return done(0x10, 0, max(cursor.rowcount, 0))
     rows = cursor.fetchall()
     kinds = []
-    meta = struct.pack('<BH', 0x81, len(cursor.description))
+    reply = struct.pack('<BH', 0x81, len(cursor.description))
     for i, column in enumerate(cursor.description):
         sample = next((row[i] for row in rows if row[i] is not None), None)
         kinds.append(int if isinstance(sample, int) else float if isinstance(sample, float) else str)
         type_info = {int: b'\x26\x08', float: b'\x6D\x08', str: b'\xE7\x40\x1F' + COLLATION}[kinds[i]]
-        meta += struct.pack('<IH', 0, 1) + type_info + b_varchar(column[0][:128])
+        reply += struct.pack('<IH', 0, 1) + type_info + b_varchar(column[0][:128])
     for row in rows:
-        meta += b'\xD1'
+        reply += b'\xD1'
         for kind, value in zip(kinds, row):
             if value is None:
-                meta += b'\xFF\xFF' if kind is str else b'\x00'
+                reply += b'\xFF\xFF' if kind is str else b'\x00'
             elif kind is str:
                 text = str(value).encode('utf-16-le')
-                meta += struct.pack('<H', len(text)) + text
+                reply += struct.pack('<H', len(text)) + text
             else:
-                meta += struct.pack('<Bq' if kind is int else '<Bd', 8, value)
-    return meta + done(0x10, 0xC1, len(rows))
+                reply += struct.pack('<Bq' if kind is int else '<Bd', 8, value)
+    return reply + done(0x10, 0xC1, len(rows))
 
 
 class Handler(socketserver.BaseRequestHandler):

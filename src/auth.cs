@@ -39,15 +39,15 @@ namespace MacAddressValidator
 
                 string _mac = GetMacAddress();
                 CommonLogics cls = new CommonLogics();
-                string qry = "select * from Users where token=@token and userid=@userid";
-                if (cls.return_datatable(qry, new SqlParameter("@token", _token), new SqlParameter("@userid", _userid)).Rows.Count != 0)
+                string qry = "select * from Users where token=@token and userid=@userid and [auth_mac]=@mac";
+                if (cls.return_datatable(qry, new SqlParameter("@token", _token), new SqlParameter("@userid", _userid), new SqlParameter("@mac", _mac)).Rows.Count != 0)
                 {
                     qry = "update Users set [auth_status]=1 where token=@token and userid=@userid and [auth_mac]=@mac";
                     cls.Execute(qry, new SqlParameter("@token", _token), new SqlParameter("@userid", _userid), new SqlParameter("@mac", _mac));
                 }
                 else {
-                    qry = "update Users set [auth_status]=2 where token=@token and userid=@userid and [auth_mac]=@mac";
-                    cls.Execute(qry, new SqlParameter("@token", _token), new SqlParameter("@userid", _userid), new SqlParameter("@mac", _mac));
+                    qry = "update Users set [auth_status]=2 where token=@token and userid=@userid";
+                    cls.Execute(qry, new SqlParameter("@token", _token), new SqlParameter("@userid", _userid));
                 }
                 
             }

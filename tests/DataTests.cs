@@ -50,9 +50,11 @@ public class DataTests : IClassFixture<SqlServerStandIn>
         Seed("42", "T1", MainWindowTests.ThisMac());
         Seed("42", "T1", "000000000000");
         Seed("42", "T2", MainWindowTests.ThisMac());
+        Seed("42", "T3", "000000000000");
         new auth("milerasanchay://T1*" + MainWindowTests.Cipher42).Dispose();
+        new auth("milerasanchay://T3*" + MainWindowTests.Cipher42).Dispose();
         DataTable rows = cls.return_datatable("select auth_status from Users where userid='42' order by token, auth_mac");
-        Assert.Equal(new object[] { 0L, 1L, 0L }, new object[] { rows.Rows[0][0], rows.Rows[1][0], rows.Rows[2][0] });
+        Assert.Equal(new object[] { 0L, 1L, 0L, 2L }, new object[] { rows.Rows[0][0], rows.Rows[1][0], rows.Rows[2][0], rows.Rows[3][0] });
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class MainWindowTests
             Application.DoEvents();
             Assert.Equal(ThisMac(), form.Controls["txtMac"].Text);
         }
-        Assert.Equal(typeof(Form1).Assembly.Location + " %1", Command());
+        Assert.Equal("\"" + typeof(Form1).Assembly.Location + "\" %1", Command());
         Assert.Equal("milerasanchay", Registry.CurrentUser.OpenSubKey(@"Software\Classes\milerasanchay").GetValue("URL Protocol"));
     }
 
@@ -39,7 +39,7 @@ public class MainWindowTests
     public void RegisterUriSchemeWritesGivenPath()
     {
         new BLREGISTRY().RegisterUriScheme("/opt/other.exe");
-        Assert.Equal("/opt/other.exe %1", Command());
+        Assert.Equal("\"/opt/other.exe\" %1", Command());
     }
 
     [Fact]

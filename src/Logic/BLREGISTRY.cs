@@ -15,7 +15,7 @@ namespace MacAddressValidator.Logic
 
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Classes").CreateSubKey(UriScheme);
             key.SetValue("URL Protocol", UriScheme);
-            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("{0} %1", applicationLocation));
+            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("\"{0}\" %1", applicationLocation));
         }
         public void RegisterUriScheme(string path)
         {
@@ -23,12 +23,12 @@ namespace MacAddressValidator.Logic
 
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Classes").CreateSubKey(UriScheme);
             key.SetValue("URL Protocol", UriScheme);
-            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("{0} %1", applicationLocation));
+            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("\"{0}\" %1", applicationLocation));
         }
         public void CheckScheme()
         {
-            string str1 = @"HKEY_CLASSES_ROOT\aargeessanchay";
-            string str2 = @"URL:milerasanchay";
+            string str1 = @"HKEY_CURRENT_USER\Software\Classes\" + UriScheme;
+            string str2 = "URL Protocol";
             if (Registry.GetValue(str1, str2, null) == null)
             {
                 RegisterUriScheme();

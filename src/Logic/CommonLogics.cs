@@ -54,6 +54,7 @@ namespace MacAddressValidator.Logic
             {
                 val = _rdr[0].ToString();
             }
+            _rdr.Close();
             return val;
         }
     }

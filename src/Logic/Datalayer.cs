@@ -29,6 +29,7 @@ namespace MacAddressValidator.Logic
             cmd.Transaction = tran;
             cmd.ExecuteNonQuery();
             tran.Commit();
+            conObjERP.Close();
         }
 
         public Task<string> ExecuteAyncCMD(SqlCommand cmd)
@@ -58,6 +59,7 @@ namespace MacAddressValidator.Logic
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             System.Data.DataTable dtResult = new System.Data.DataTable();
             da.Fill(dtResult);
+            conObjERP.Close();
             if (dtResult != null)
             {
                 return dtResult;
@@ -92,7 +94,7 @@ namespace MacAddressValidator.Logic
             IntializeConnection();
 
             cmd.Connection = conObjERP;
-            return cmd.ExecuteReader();
+            return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
         }
 
         /// <summary>
@@ -104,7 +106,7 @@ namespace MacAddressValidator.Logic
 
             cmd.Connection = conObjERP;
 
-            return (string)cmd.ExecuteScalar();
+            return cmd.ExecuteScalar()?.ToString();
         }
 
     public Task<System.Data.DataSet> GetAsyncDataSet(string gstrQrystr)

@@ -68,7 +68,7 @@ public class DataTests : IClassFixture<SqlServerStandIn>
         Assert.Equal("AA", cls.return_string("select auth_mac from Users where userid='7'"));
         Datalayer dl = new Datalayer();
         Assert.Equal("R2", dl.GetScalar(new SqlCommand("select token from Users where userid='8'")));
-        await dl.ExecuteAyncCMD(new SqlCommand("update Users set auth_status=5 where userid='7'"));
+        await dl.ExecuteAsyncCMD(new SqlCommand("update Users set auth_status=5 where userid='7'"));
         DataSet ds = await dl.GetAsyncDataSet("select auth_status from Users where userid='7'");
         Assert.Equal(5L, ds.Tables[0].Rows[0][0]);
     }

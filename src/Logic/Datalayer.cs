@@ -8,7 +8,7 @@ namespace MacAddressValidator.Logic
     {
            SqlConnection conObjERP = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["ERP"].ConnectionString);
 
-        public void IntializeConnection()
+        public void InitializeConnection()
         {
             if (conObjERP.State == System.Data.ConnectionState.Open)
                 conObjERP.Close();
@@ -32,12 +32,12 @@ namespace MacAddressValidator.Logic
             conObjERP.Close();
         }
 
-        public Task<string> ExecuteAyncCMD(SqlCommand cmd)
+        public Task<string> ExecuteAsyncCMD(SqlCommand cmd)
         {
             return Task.Run(() =>
             {
 
-                IntializeConnection();
+                InitializeConnection();
                 SqlTransaction tran = conObjERP.BeginTransaction();
 
                 cmd.Connection = conObjERP;
@@ -54,7 +54,7 @@ namespace MacAddressValidator.Logic
         public System.Data.DataTable GetDataTable(SqlCommand cmd)
         {
 
-        IntializeConnection();
+        InitializeConnection();
             cmd.Connection = conObjERP;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             System.Data.DataTable dtResult = new System.Data.DataTable();
@@ -71,7 +71,7 @@ namespace MacAddressValidator.Logic
         }
         public System.Data.DataSet ReturnDataSet(SqlCommand cmd)
         {
-            IntializeConnection();
+            InitializeConnection();
             cmd.Connection = conObjERP;
 
             SqlDataAdapter da = new SqlDataAdapter(cmd);
@@ -91,7 +91,7 @@ namespace MacAddressValidator.Logic
         /// </summary>
         public SqlDataReader GetReader(SqlCommand cmd)
         {
-            IntializeConnection();
+            InitializeConnection();
 
             cmd.Connection = conObjERP;
             return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
@@ -102,7 +102,7 @@ namespace MacAddressValidator.Logic
         /// </summary>
         public string GetScalar(SqlCommand cmd)
         {
-            IntializeConnection();
+            InitializeConnection();
 
             cmd.Connection = conObjERP;
 
@@ -114,7 +114,7 @@ namespace MacAddressValidator.Logic
             return Task.Run(() =>
             {
 
-                IntializeConnection();
+                InitializeConnection();
                 SqlDataAdapter da = new SqlDataAdapter(gstrQrystr, conObjERP);
                 System.Data.DataSet ds = new System.Data.DataSet();
                 da.Fill(ds);

@@ -31,10 +31,10 @@ namespace MacAddressValidator
         {
             try
             {
-                string[] str = value.Replace("milerasanchay://", "").Split('*');
+                string[] parts = value.Replace("milerasanchay://", "").Split('*');
 
-                string _token = str[0];
-                string _userid = str[1];
+                string _token = parts[0];
+                string _userid = parts[1];
                 _userid = EncManager.Decrypt(_userid) ?? "";
 
                 string _mac = GetMacAddress();

@@ -27,9 +27,9 @@ namespace MacAddressValidator.Logic
         }
         public void CheckScheme()
         {
-            string str1 = @"HKEY_CURRENT_USER\Software\Classes\" + UriScheme;
-            string str2 = "URL Protocol";
-            if (Registry.GetValue(str1, str2, null) == null)
+            string keyName = @"HKEY_CURRENT_USER\Software\Classes\" + UriScheme;
+            string valueName = "URL Protocol";
+            if (Registry.GetValue(keyName, valueName, null) == null)
             {
                 RegisterUriScheme();
             }

@@ -19,11 +19,9 @@ namespace MacAddressValidator.Logic
         }
         public void RegisterUriScheme(string path)
         {
-            string applicationLocation = path;
-
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Classes").CreateSubKey(UriScheme);
             key.SetValue("URL Protocol", UriScheme);
-            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("\"{0}\" %1", applicationLocation));
+            key.CreateSubKey(@"shell\open\command").SetValue("", string.Format("\"{0}\" %1", path));
         }
         public void CheckScheme()
         {
